@@ -322,8 +322,7 @@ public class Controller : MonoBehaviour {
      // function that gives PID control torque v.r.t. velocity profile
     private float controlTorque(float av, float vr, float vap = 0)
     {
-        // The integral builds up in every call; FixedUpdate makes three calls per step, so it
-        // grows three times per step.
+        // The integral builds up in every call, so FixedUpdate calls this once per step.
         intError += (vr - av) * Time.fixedDeltaTime;  //integral error term for Ki != 0
         // The derivative term uses av-vap; FixedUpdate passes vap equal to av, so with these
         // callers it is always zero.
@@ -453,14 +452,14 @@ public class Controller : MonoBehaviour {
 
     void Start () {
 
-        // Copied to statics so the UI panel can show and edit them. Instance values set in the
-        // inspector take effect only here, at start.
         method = UseICR; // aggiornamento dei parametri sui metodi 
-        pro_p = prop;
-        ahead_Step = aheadStep;
 
 
         traj = initialize_trajectory(flag,600);
+        // Copied to statics so the UI panel can show and edit them, after the chosen path has set
+        // its own values.
+        pro_p = prop;
+        ahead_Step = aheadStep;
         // Flattened so distances and the ICR geometry work in the XZ plane.
         for(int i=0; i<traj.Length; i++)
         {
@@ -562,10 +561,11 @@ public class Controller : MonoBehaviour {
 
  
         
-        Kinematic.TorqueRearLeft = controlTorque(LocVel.z, vr, vap);
-        Kinematic.TorqueRearRight = controlTorque(LocVel.z, vr, vap);
+        float torque = controlTorque(LocVel.z, vr, vap);
+        Kinematic.TorqueRearLeft = torque;
+        Kinematic.TorqueRearRight = torque;
 
-        getLog(traj, gameObject.transform.position, Vector3.Distance(RLWheel, RRWheel), LocVel.z, controlTorque(LocVel.z, vr, vap));
+        getLog(traj, gameObject.transform.position, Vector3.Distance(RLWheel, RRWheel), LocVel.z, torque);
     }
 
     /// <summary>

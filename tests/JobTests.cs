@@ -248,6 +248,13 @@ public class JobTests : IDisposable
     }
 
     [Fact]
+    public void PanelShowsTheTuningOfThePathChosen()
+    {
+        Play(0, true);
+        Assert.Contains("Lookahead_value=100 prop_value=0.6 |", output.ToString());
+    }
+
+    [Fact]
     public void PanelEditsAreUsedFromTheNextStep()
     {
         Play(1, true);
@@ -258,6 +265,20 @@ public class JobTests : IDisposable
         Assert.Equal(7, Controller.ahead_Step);
         player.Execute("10");
         Near(480f, Kinematic.TorqueRearLeft, 0.1f);
+    }
+
+    [Fact]
+    public void IntegralTorqueIsTheSameForBothWheelsAndTheLog()
+    {
+        Play(1, true);
+        player.Execute("ki_value 100");
+        player.Execute("Update_parameters");
+        player.Execute("2");
+        Assert.Equal(Kinematic.TorqueRearLeft, Kinematic.TorqueRearRight);
+        // vr 0.06 then 0.12 at rest: kp*0.12 + ki*(0.06 + 0.12)*0.02.
+        Near(120.36f, Kinematic.TorqueRearLeft, 0.001f);
+        player.Quit();
+        Assert.Equal(Kinematic.TorqueRearLeft, float.Parse(File.ReadAllLines("CarLog.txt")[1].Split("; ")[5]));
     }
 
     [Fact]
