@@ -81,8 +81,6 @@ namespace UnityEngine.SceneManagement
 
     public static class SceneManager
     {
-        public static string activeSceneName = "Main";
-
         /// <summary>
         /// The scene that the player loop loads at the end of this step, or null.
         /// </summary>
@@ -90,7 +88,7 @@ namespace UnityEngine.SceneManagement
 
         public static Scene GetActiveScene()
         {
-            return new Scene { name = activeSceneName };
+            return new Scene { name = "Main" };
         }
 
         public static void LoadScene(string sceneName)

@@ -146,7 +146,7 @@ namespace UnityEngine
     public class Transform : Component
     {
         public Vector3 localPosition;
-        public Quaternion localRotation = Quaternion.identity;
+        private Quaternion localRotation = Quaternion.identity;
         private Transform parent;
         private readonly List<Transform> children = new List<Transform>();
 
