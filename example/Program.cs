@@ -157,6 +157,7 @@ public class Player
         else if (SceneManager.sceneToLoad != null)
         {
             SceneManager.sceneToLoad = null;
+            Send("OnDestroy");
             Load();
         }
     }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using System.IO;
+using System.Globalization;
 
 
 
@@ -35,6 +36,7 @@ public class Controller : MonoBehaviour {
     public static float vap;
     public static float intError;
     private Vector3 LocVel;
+    private float lastVel; //previous step's velocity, for the derivative term
     private Vector3 FLWheel;
     private Vector3 FRWheel;
     private Vector3 RLWheel;
@@ -106,7 +108,8 @@ public class Controller : MonoBehaviour {
     }
     
   /// <summary>
-  /// Accepts "(x, y, z)" or "x, y, z"; fewer than three fields or unparsable numbers throw.
+  /// Accepts "(x, y, z)" or "x, y, z" with dot decimals, whatever the machine's locale; fewer
+  /// than three fields or unparsable numbers throw.
   /// </summary>
   private Vector3 StringToVector3(string sVector)
     {
@@ -120,9 +123,9 @@ public class Controller : MonoBehaviour {
         string[] sArray = sVector.Split(',');
         // store as a Vector3
         Vector3 result = new Vector3(
-            float.Parse(sArray[0]),
-            float.Parse(sArray[1]),
-            float.Parse(sArray[2]));
+            float.Parse(sArray[0], CultureInfo.InvariantCulture),
+            float.Parse(sArray[1], CultureInfo.InvariantCulture),
+            float.Parse(sArray[2], CultureInfo.InvariantCulture));
 
         return result;
     }
@@ -324,9 +327,8 @@ public class Controller : MonoBehaviour {
     {
         // The integral builds up in every call, so FixedUpdate calls this once per step.
         intError += (vr - av) * Time.fixedDeltaTime;  //integral error term for Ki != 0
-        // The derivative term uses av-vap; FixedUpdate passes vap equal to av, so with these
-        // callers it is always zero.
-        float torque = kp * (vr - av) + kd * (av - vap) / Time.fixedDeltaTime + ki * intError;  //PID
+        // vap is the previous step's velocity: with vr held, the error's derivative is (vap-av)/dt.
+        float torque = kp * (vr - av) + kd * (vap - av) / Time.fixedDeltaTime + ki * intError;  //PID
         return torque;
     }
 
@@ -561,7 +563,8 @@ public class Controller : MonoBehaviour {
 
  
         
-        float torque = controlTorque(LocVel.z, vr, vap);
+        float torque = controlTorque(LocVel.z, vr, lastVel);
+        lastVel = LocVel.z;
         Kinematic.TorqueRearLeft = torque;
         Kinematic.TorqueRearRight = torque;
 
@@ -572,6 +575,15 @@ public class Controller : MonoBehaviour {
     /// Flushes the log; without Close, buffered lines can be lost.
     /// </summary>
     void OnApplicationQuit()
+    {
+        writeLog.Close();
+    }
+
+    /// <summary>
+    /// A scene reload destroys the controller without a quit; closing here flushes the log and
+    /// frees the file for the next scene.
+    /// </summary>
+    void OnDestroy()
     {
         writeLog.Close();
     }

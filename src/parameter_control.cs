@@ -71,20 +71,22 @@ public class Parameter_Control : MonoBehaviour
 
 
     /// <summary>
-    /// float.Parse throws on empty or non-numeric text, and then no later field is applied. Parsing
-    /// uses the current culture's decimal separator.
+    /// A field whose text does not parse (empty, non-numeric, or a decimal look-ahead) keeps its
+    /// value, and the other fields are still applied. Parsing uses the current culture's decimal
+    /// separator, the one Start shows the values in.
     /// </summary>
     public void Update_parameters()
     {
-        
-        Controller.vmax = float.Parse(MaxVel.text);
-        Controller.a = float.Parse(Acc.text);
-        Controller.d = float.Parse(Dec.text);
-        Controller.kp = float.Parse(kp_value.text);
-        Controller.kd = float.Parse(kd_value.text);
-        Controller.ki = float.Parse(ki_value.text);
-        Controller.ahead_Step = int.Parse(Lookahead_value.text);
-        Controller.pro_p = float.Parse(prop_value.text);
+        float value;
+        int steps;
+        if (float.TryParse(MaxVel.text, out value)) { Controller.vmax = value; }
+        if (float.TryParse(Acc.text, out value)) { Controller.a = value; }
+        if (float.TryParse(Dec.text, out value)) { Controller.d = value; }
+        if (float.TryParse(kp_value.text, out value)) { Controller.kp = value; }
+        if (float.TryParse(kd_value.text, out value)) { Controller.kd = value; }
+        if (float.TryParse(ki_value.text, out value)) { Controller.ki = value; }
+        if (int.TryParse(Lookahead_value.text, out steps)) { Controller.ahead_Step = steps; }
+        if (float.TryParse(prop_value.text, out value)) { Controller.pro_p = value; }
     }
 
     /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -63,7 +64,20 @@ public class JobTests : IDisposable
     [Fact]
     public void Flag0ReadsThePathFileAndShowsTheCave()
     {
-        Play(0, true);
+        // The file's dot decimals read the same on a machine whose locale uses a decimal comma.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Play(0, true);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
+        string[] last = File.ReadAllLines("Traiettoria1.txt").Last().Trim('(', ')').Split(", ");
+        Near(float.Parse(last[0], CultureInfo.InvariantCulture), Clone("trajPoint").x);
+        Near(float.Parse(last[2], CultureInfo.InvariantCulture), Clone("trajPoint").z);
         CarScene scene = player.scene;
         Assert.True(scene.controller.cave.activeSelf);
         Assert.False(scene.controller.plane.activeSelf);
@@ -113,6 +127,10 @@ public class JobTests : IDisposable
         player.Execute("50");
         Assert.Equal(3f, Controller.vr);
         Near(2000f, Kinematic.TorqueRearRight, 0.1f);
+        // Speeding up by 0.5 in a step: kd*(1-1.5)/0.02 takes 1250 off kp*(3-1.5).
+        PlaceOnDiagonal(300, 0f, 0f, 1.5f);
+        player.Execute("1");
+        Near(250f, Kinematic.TorqueRearLeft, 0.1f);
     }
 
     [Fact]
@@ -282,16 +300,21 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void EmptyFieldThrowsAndLaterFieldsStay()
+    public void UnparsableFieldsKeepTheirValueAndTheOthersApply()
     {
         Play(1, true);
         player.Execute("kp_value 800");
         player.Execute("ki_value");
-        player.Execute("Lookahead_value 7");
+        player.Execute("kd_value abc");
+        player.Execute("Lookahead_value 7.5");
+        player.Execute("prop_value 0.4");
         player.Execute("Update_parameters");
-        Assert.Contains("FormatException", output.ToString());
+        Assert.DoesNotContain("Exception", output.ToString());
         Assert.Equal(800f, Controller.kp);
+        Assert.Equal(0f, Controller.ki);
+        Assert.Equal(50f, Controller.kd);
         Assert.Equal(5, Controller.ahead_Step);
+        Assert.Equal(0.4f, Controller.pro_p);
     }
 
     [Theory]
