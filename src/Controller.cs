@@ -323,12 +323,12 @@ public class Controller : MonoBehaviour {
 
 
      // function that gives PID control torque v.r.t. velocity profile
-    private float controlTorque(float av, float vr, float vap = 0)
+    private float controlTorque(float av, float vr, float lastVel = 0)
     {
         // The integral builds up in every call, so FixedUpdate calls this once per step.
         intError += (vr - av) * Time.fixedDeltaTime;  //integral error term for Ki != 0
-        // vap is the previous step's velocity: with vr held, the error's derivative is (vap-av)/dt.
-        float torque = kp * (vr - av) + kd * (vap - av) / Time.fixedDeltaTime + ki * intError;  //PID
+        // lastVel is the previous step's velocity: with vr held, the error's derivative is (lastVel-av)/dt.
+        float torque = kp * (vr - av) + kd * (lastVel - av) / Time.fixedDeltaTime + ki * intError;  //PID
         return torque;
     }
 
