@@ -148,22 +148,22 @@ public class Controller : MonoBehaviour {
                 cave.SetActive(true);
                 plane.SetActive(false);
                 linea.SetActive(false);
-                List<Vector3> list2 = new List<Vector3>();
+                List<Vector3> points = new List<Vector3>();
                 // The file is read until ReadLine returns null, so its line count sets the path
                 // length and trajLength is ignored here.
-                StreamReader reader2 = new StreamReader("Traiettoria1.txt");
-                using (reader2)
+                StreamReader reader = new StreamReader("Traiettoria1.txt");
+                using (reader)
                 {
                     do
                     {
-                        string line = reader2.ReadLine();
+                        string line = reader.ReadLine();
                         if (line != null)
-                        { list2.Add(StringToVector3(line)); }
+                        { points.Add(StringToVector3(line)); }
                         else { break; }
                     }
                     while (true);
                 }
-                t = list2.ToArray();
+                t = points.ToArray();
                 break;
             case 1:
                 //Diagonale XZ a velocità max
